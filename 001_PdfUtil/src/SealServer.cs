@@ -154,7 +154,7 @@ namespace PdfUtil
 
             try
             {
-                HttpWebResponse resp = (HttpWebResponse)req.GetResponse();
+                using (HttpWebResponse resp = (HttpWebResponse)req.GetResponse())
                 // Responses of 1 MiB or more, or with unknown length (-1), are handled
                 // differently: -1 passes and is read. Other cases leave data null and 0 is
                 // returned.
@@ -219,7 +219,7 @@ namespace PdfUtil
                 oStream.Write(postData, 0, postData.Length);
                 oStream.Flush();
 
-                HttpWebResponse resp = (HttpWebResponse)req.GetResponse();
+                using (HttpWebResponse resp = (HttpWebResponse)req.GetResponse())
                 if (resp.StatusCode == HttpStatusCode.OK && resp.ContentLength < 1048576)
                 {
                     StreamReader reader = new StreamReader(resp.GetResponseStream(), Encoding.UTF8);

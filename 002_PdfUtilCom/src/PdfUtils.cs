@@ -27,7 +27,7 @@ namespace PdfUtilCom
         }
         public void GetSignatureDictionary(PdfDictionary sig)
         {
-            sig.Put(PdfName.NAME, new PdfString(fullName,
+            sig.Put(PdfName.Name, new PdfString(fullName,
                 "Unicode"));
         }
     }
@@ -227,7 +227,7 @@ namespace PdfUtilCom
             try
             {
                 reader = new PdfReader(fileStream);
-                PdfReader.unethicalreading = true;
+                PdfReader.AllowOpenWithFullPermissions = true;
             }
             catch (Exception ex)
             {
@@ -300,7 +300,7 @@ namespace PdfUtilCom
                                       null,
                                       estimatedSize,
                                       Hash_Algorithm,
-                                      CryptoStandard.CMS);
+                                      CryptoStandard.Cms);
 
                         return signHash;
                     }
@@ -351,7 +351,7 @@ namespace PdfUtilCom
                                         Hash_Algorithm,
                                         Encry_Algorithm,
                                         EstimatedSize,
-                                        CryptoStandard.CMS,
+                                        CryptoStandard.Cms,
                                         extSignature);
             #region 给buff重置长度--解决加完印章，和原始流做比较长度大小有区别的问题。
             bufferStream.Position = 0;
@@ -382,7 +382,7 @@ namespace PdfUtilCom
             try
             {
                 AcroFields af = reader.AcroFields;
-                List<String> names = af.GetSignatureNames();
+                IList<String> names = af.GetSignatureNames();
                 for (int k = 0; k < names.Count; ++k)
                 {
                     if (!verifySingleSign(names[k]))//验签每个签章
@@ -405,7 +405,7 @@ namespace PdfUtilCom
             {
                 //返回验签结果
                 AcroFields af = reader.AcroFields;
-                PdfPKCS7 pk = af.VerifySignature(signName);
+                PdfPkcs7 pk = af.VerifySignature(signName);
 
                 //判断印章是否针对整个文档
                 if (!reader.AcroFields.SignatureCoversWholeDocument(signName))
@@ -418,7 +418,7 @@ namespace PdfUtilCom
                 }
                 //验证印章
                 bool verresult = pk.Verify();
-                List<string> names = af.GetSignatureNames();
+                IList<string> names = af.GetSignatureNames();
                 //最后一个印章
                 if (names.Count < af.TotalRevisions)
                 {
