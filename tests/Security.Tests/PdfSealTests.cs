@@ -52,7 +52,7 @@ namespace Security.Tests
             Assert.StartsWith(MakeSignature.SES_MARK, sig.GetAsString(PdfName.Name).ToUnicodeString());
             float[] pos = new PdfReader(signed).AcroFields.GetFieldPositions(name);
             float size = 40 * 72 / 25.4f;
-            Assert.Equal(new float[] { 2, 200 - size / 2, 842 - 300 - size / 2, 200 + size / 2, 842 - 300 + size / 2 }, pos.Take(5), new FloatComparer());
+            Assert.Equal(new float[] { 2, 200 - size / 2, 842 - 300 - size / 2, 200 + size / 2, 842 - 300 + size / 2 }, pos.Take(5), new World.Near());
             Assert.Equal(0, pdfSeal.VerifySeal(Session, signed));
         }
 
@@ -72,7 +72,7 @@ namespace Security.Tests
         {
             byte[] signed;
             Assert.Equal(0, Sign("rsa", "rsa", World.Pdf(1), 1, out signed));
-            int at = IndexOf(signed, System.Text.Encoding.ASCII.GetBytes("/MediaBox"));
+            int at = System.Text.Encoding.ASCII.GetString(signed).IndexOf("/MediaBox");
             signed[at + 1] = (byte)'N';
 
             Assert.NotEqual(0, pdfSeal.VerifySeal(Session, signed));
@@ -182,29 +182,6 @@ namespace Security.Tests
                 Assert.Equal(ImageFormat.Png, bmp.RawFormat);
                 Assert.Equal(expected.Size, bmp.Size);
                 Assert.Equal(expected.GetPixel(60, 40), bmp.GetPixel(60, 40));
-            }
-        }
-
-        private static int IndexOf(byte[] data, byte[] part)
-        {
-            int i = 0;
-            while (!part.Select((b, k) => data[i + k] == b).All(same => same))
-            {
-                i++;
-            }
-            return i;
-        }
-
-        private class FloatComparer : System.Collections.Generic.IEqualityComparer<float>
-        {
-            public bool Equals(float x, float y)
-            {
-                return Math.Abs(x - y) < 0.01;
-            }
-
-            public int GetHashCode(float obj)
-            {
-                return 0;
             }
         }
     }

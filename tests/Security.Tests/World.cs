@@ -123,6 +123,22 @@ namespace Security.Tests
             Directory.Delete(Dir, true);
         }
 
+        /// <summary>
+        /// Compares PDF coordinates to a hundredth of a point.
+        /// </summary>
+        public class Near : IEqualityComparer<float>
+        {
+            public bool Equals(float x, float y)
+            {
+                return Math.Abs(x - y) < 0.01;
+            }
+
+            public int GetHashCode(float obj)
+            {
+                return 0;
+            }
+        }
+
         private class KeySignature : IExternalSignature
         {
             private readonly AsymmetricKeyParameter key;
