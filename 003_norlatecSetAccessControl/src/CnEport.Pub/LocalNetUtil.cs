@@ -1,20 +1,28 @@
 using System.Net;
-using System.Net.NetworkInformation;
+using System.Net.Sockets;
 
 namespace CnEport.Pub.Utils
 {
     public class LocalNetUtil
     {
         /// <summary>
-        /// 本机是否有任一端口在监听
+        /// 本机是否有任一端口在监听(能否连上)
         /// </summary>
         public static bool IsPortUsed(params int[] ports)
         {
-            foreach (IPEndPoint endPoint in IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpListeners())
+            foreach (int port in ports)
             {
-                if (System.Array.IndexOf(ports, endPoint.Port) >= 0)
+                try
                 {
-                    return true;
+                    using (TcpClient client = new TcpClient())
+                    {
+                        client.Connect(IPAddress.Loopback, port);
+                        return true;
+                    }
+                }
+                catch (SocketException)
+                {
+                    //无监听
                 }
             }
             return false;
