@@ -58,9 +58,9 @@ namespace PdfUtil
             			return ErrorInfo.GET_SERVER_DATE_ERROR;
 
 			JObject info = (JObject)JsonConvert.DeserializeObject(result);
-				// Success needs result "True" and no errCode key. The failure branch reads
-				// "errorCode" instead, and a missing key there throws.
-				if (((object)(info["result"])).ToString() == "True" && info["errCode"] == null)
+				// Success needs result "True" and no errorCode key. A missing errorCode in the failure
+				// branch throws.
+				if (((object)(info["result"])).ToString() == "True" && info["errorCode"] == null)
             {
                 date = info["data"]["sysDate"].ToString();
             }

@@ -28,7 +28,7 @@ namespace PdfUtilCom
         public void GetSignatureDictionary(PdfDictionary sig)
         {
             sig.Put(PdfName.Name, new PdfString(fullName,
-                "Unicode"));
+                PdfObject.TEXT_UNICODE));
         }
     }
     public class BufferStream : MemoryStream
@@ -275,6 +275,8 @@ namespace PdfUtilCom
                         sap.Acro6Layers = true;
 
                         MySignatureEvent mySignatureEvent = new MySignatureEvent();
+                        mySignatureEvent.FullName = PdfPkcs7.GetSubjectFields(bouncy_cert).GetField("CN");
+                        sap.SignatureEvent = mySignatureEvent;
                         float one_mm = 25.4f;
                         float pdfLength_mm = 72;
                         float mm = pdfLength_mm / one_mm;

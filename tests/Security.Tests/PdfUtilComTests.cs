@@ -39,7 +39,9 @@ namespace Security.Tests
             byte[] saved = manager.openFile(output);
             Assert.True(manager.verifySign(saved));
             AcroFields fields = new PdfReader(saved).AcroFields;
-            float[] pos = fields.GetFieldPositions(fields.GetSignatureNames().Single());
+            string name = fields.GetSignatureNames().Single();
+            Assert.Equal("Stand-in Seal User", fields.VerifySignature(name).SignName);
+            float[] pos = fields.GetFieldPositions(name);
             float size = 30 * 72 / 25.4f;
             Assert.Equal(new[] { 1, 595 - size, 0, 595, size }, pos.Take(5), new World.Near());
         }
