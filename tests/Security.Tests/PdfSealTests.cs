@@ -105,7 +105,7 @@ namespace Security.Tests
             }
             CmsSignedData cms = new CmsSignedData(new CmsProcessableByteArray(content.ToArray()), sig.GetAsString(PdfName.Contents).GetOriginalBytes());
             SignerInformation signer = cms.GetSignerInfos().GetSigners().Single();
-            Assert.Equal(GMObjectIdentifiers.sm3.Id, signer.DigestAlgOid);
+            Assert.Equal(GMObjectIdentifiers.sm3, signer.DigestAlgorithmID.Algorithm);
             Assert.True(signer.Verify(new X509CertificateParser().ReadCertificate(world.Read("sm2", "user.cer"))));
             //the served PdfPkcs7 knows no SM2
             Assert.Equal(90001, pdfSeal.VerifySeal(Session, signed));
