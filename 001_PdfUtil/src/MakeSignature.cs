@@ -56,18 +56,10 @@ namespace PdfUtil
             exc[PdfName.Contents] = estimatedSize * 2 + 2;
             sap.PreClose(exc);
 
-            MemoryStream range = new MemoryStream();
-            Stream rangeStream = sap.RangeStream;
-            byte[] buf = new byte[8192];
-            int n;
-            while ((n = rangeStream.Read(buf, 0, buf.Length)) > 0)
-            {
-                range.Write(buf, 0, n);
-            }
             CmsSignedDataGenerator generator = new CmsSignedDataGenerator();
             generator.AddSignerInfoGenerator(new SignerInfoGeneratorBuilder().Build(new SM2ExternalSignatureFactory(externalSignature), signCert));
             generator.AddCertificates(CollectionUtilities.CreateStore(chain));
-            byte[] encodedSig = generator.Generate(new CmsProcessableByteArray(range.ToArray()), false).GetEncoded();
+            byte[] encodedSig = generator.Generate(new CmsProcessableByteArray(RandomAccessFileOrArray.InputStreamToArray(sap.RangeStream)), false).GetEncoded();
             if (estimatedSize < encodedSig.Length)
             {
                 throw new IOException("Not enough space");
