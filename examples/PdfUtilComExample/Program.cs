@@ -30,7 +30,12 @@ class Program
         signer.BlockUpdate(toSign, 0, toSign.Length);
         byte[] signed = manager.addSign(fileID, signer.GenerateSignature());
         Console.WriteLine("addSign: " + (signed == null ? "null" : signed.Length + " bytes"));
-        Console.WriteLine("saveFile: " + manager.saveFile(signed, args[3]));
+        bool saved = manager.saveFile(signed, args[3]);
+        Console.WriteLine("saveFile: " + saved);
+        if (!saved)
+        {
+            return 1;
+        }
         bool valid = manager.verifySign(manager.openFile(args[3]));
         Console.WriteLine("verifySign: " + valid);
         return valid ? 0 : 1;

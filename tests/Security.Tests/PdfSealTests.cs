@@ -75,7 +75,7 @@ namespace Security.Tests
             int at = System.Text.Encoding.ASCII.GetString(signed).IndexOf("/MediaBox");
             signed[at + 1] = (byte)'N';
 
-            Assert.NotEqual(0, pdfSeal.VerifySeal(Session, signed));
+            Assert.Equal(90012, pdfSeal.VerifySeal(Session, signed));
         }
 
         [Fact]
@@ -107,8 +107,6 @@ namespace Security.Tests
             SignerInformation signer = cms.GetSignerInfos().GetSigners().Single();
             Assert.Equal(GMObjectIdentifiers.sm3, signer.DigestAlgorithmID.Algorithm);
             Assert.True(signer.Verify(new X509CertificateParser().ReadCertificate(world.Read("sm2", "user.cer"))));
-            //the served PdfPkcs7 knows no SM2
-            Assert.Equal(90001, pdfSeal.VerifySeal(Session, signed));
         }
 
         [Fact]

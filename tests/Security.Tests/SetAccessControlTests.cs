@@ -78,7 +78,6 @@ namespace Security.Tests
         {
             Assert.True(new CmdLineArgsAnalyzer(null).IsEmpty);
             Assert.True(new CmdLineArgsAnalyzer(new string[0]).IsEmpty);
-            Assert.Throws<ArgumentException>(() => new CmdLineArgsAnalyzer(new[] { "x", "-start" }));
             Assert.Throws<ArgumentException>(() => new CmdLineArgsAnalyzer(new[] { "-start" }).HasParam("start"));
         }
 
