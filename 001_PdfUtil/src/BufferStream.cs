@@ -45,9 +45,9 @@ namespace PdfUtil
         /// </summary>
         public void CloseBuffer()
         {
-            // Calls the base class directly, getting past the no-op override, to really close the
-            // stream.
-            base.Close();
+            // base.Close() would call the no-op Dispose(bool) override; the base Dispose(bool) really
+            // closes the stream.
+            base.Dispose(true);
         }
 
         /// <summary>
@@ -64,7 +64,7 @@ namespace PdfUtil
         /// </summary>
         public void DisposeBuffer()
         {
-            base.Dispose();
+            base.Dispose(true);
         }
 	}
 }

@@ -34,8 +34,7 @@ namespace PdfUtil
 			}
 			else
 			{
-			// picData can be null even when 0 is returned, because GetImgData returns null when
-			// the PNG cannot be loaded.
+			// GetImgData returns null when the file cannot be loaded as an image; that is a failure.
 			picData = GetImgData(tmpfile);
 
 			try
@@ -54,7 +53,7 @@ namespace PdfUtil
 			// image.
 			return ErrorInfo.EXTRACTSEAL_FAILED;
 			}
-			return 0;
+			return picData == null ? ErrorInfo.EXTRACTSEAL_FAILED : 0;
 		}
 	}
 
@@ -107,10 +106,9 @@ namespace PdfUtil
 			}
 			catch (Exception)
 			{
-			// The autograph path reports the seal error code, not EXTRACTAUTOGRAPH_FAILED.
-			return ErrorInfo.EXTRACTSEAL_FAILED;
+			return ErrorInfo.EXTRACTAUTOGRAPH_FAILED;
 			}
-			return 0;
+			return picData == null ? ErrorInfo.EXTRACTAUTOGRAPH_FAILED : 0;
 		}
 	}
 } //IExtractSeal

@@ -10,14 +10,14 @@ namespace PdfUtil
         public void WriteLog(string msg)
         {
             string dirPath = "d:/Log";
-            if (!Directory.Exists(dirPath))
-            {
-                Directory.CreateDirectory(dirPath);
-            }
             string filePath = dirPath + "/" + DateTime.Now.ToString("yyyy-MM-dd") + ".txt";
 
             try
             {
+                if (!Directory.Exists(dirPath))
+                {
+                    Directory.CreateDirectory(dirPath);
+                }
                 using (FileStream fs = new FileStream(filePath, FileMode.Append, FileAccess.Write))
                 {
                     using (StreamWriter sw = new StreamWriter(fs, Encoding.UTF8))
@@ -29,16 +29,23 @@ namespace PdfUtil
                     }
                 }
             }
-            catch (IOException ioe)
+            catch (Exception ioe)
             {
-                using (StreamWriter sw = File.AppendText(filePath))
+                try
                 {
-                    sw.WriteLine("异常：" + ioe.Message);
-                    sw.WriteLine("时间：" + System.DateTime.Now.ToString("yyy-MM-dd HH:mm:ss"));
-                    sw.WriteLine("**************************************************");
-                    sw.WriteLine();
-                    sw.Flush();
-                    sw.Close();
+                    using (StreamWriter sw = File.AppendText(filePath))
+                    {
+                        sw.WriteLine("异常：" + ioe.Message);
+                        sw.WriteLine("时间：" + System.DateTime.Now.ToString("yyy-MM-dd HH:mm:ss"));
+                        sw.WriteLine("**************************************************");
+                        sw.WriteLine();
+                        sw.Flush();
+                        sw.Close();
+                    }
+                }
+                catch
+                {
+                    //日志写不了时不影响调用方
                 }
             }
         }

@@ -145,10 +145,9 @@ namespace PdfUtil
 			
             CookieContainer cc = new CookieContainer();
             Cookie ck = new Cookie("JSESSIONID", sessionId);
-            // The cookie domain is host:port (Authority), and a port-qualified domain can stop
-            // CookieContainer from sending it.
+            // A cookie domain is the host alone; a cookie is sent to every port of its host.
             Uri u = new Uri(url);
-            ck.Domain = u.Authority;
+            ck.Domain = u.Host;
             cc.Add(ck);
             req.CookieContainer = cc;
 
@@ -208,16 +207,18 @@ namespace PdfUtil
             CookieContainer cc = new CookieContainer();
             Cookie ck = new Cookie("JSESSIONID", sessionId);
             Uri u = new Uri(url);
-            ck.Domain = u.Authority;
+            ck.Domain = u.Host;
             cc.Add(ck);
             req.CookieContainer = cc;
 
             try
             {
                 // The body has to be written before GetResponse sends the request.
-                Stream oStream = req.GetRequestStream();
-                oStream.Write(postData, 0, postData.Length);
-                oStream.Flush();
+                using (Stream oStream = req.GetRequestStream())
+                {
+                    oStream.Write(postData, 0, postData.Length);
+                    oStream.Flush();
+                }
 
                 using (HttpWebResponse resp = (HttpWebResponse)req.GetResponse())
                 if (resp.StatusCode == HttpStatusCode.OK && resp.ContentLength < 1048576)

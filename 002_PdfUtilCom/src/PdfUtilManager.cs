@@ -99,7 +99,7 @@ namespace PdfUtilCom
             // 把对象放置到一个全局的Dictionary里面
             lock (locker)
             {
-                myDictionary.Add(fileID, pdfUtil);
+                myDictionary[fileID] = pdfUtil;
             }
             GC.Collect();
             return tmp;
@@ -113,11 +113,17 @@ namespace PdfUtilCom
             {
                 pdfUtil = myDictionary[fileID];
             }
-            byte[] tmp = pdfUtil.AddSign(extSignature);
-
-            lock (locker)
+            byte[] tmp;
+            try
             {
-                myDictionary.Remove(fileID);
+                tmp = pdfUtil.AddSign(extSignature);
+            }
+            finally
+            {
+                lock (locker)
+                {
+                    myDictionary.Remove(fileID);
+                }
             }
             GC.Collect();
             return tmp;

@@ -43,7 +43,7 @@ namespace PdfUtilCom
         }
         public void CloseBuffer()
         {
-            base.Close();
+            base.Dispose(true);
         }
         public void DisposeBuffer(bool disposing)
         {
@@ -51,7 +51,7 @@ namespace PdfUtilCom
         }
         public void DisposeBuffer()
         {
-            base.Dispose();
+            base.Dispose(true);
         }
     }
 
@@ -261,6 +261,8 @@ namespace PdfUtilCom
                 Bitmap bmp = TextToBitmap(fileType, font, rectangle, System.Drawing.Color.Red, System.Drawing.Color.White);
                 bmp.MakeTransparent(System.Drawing.Color.White);
                 bmp.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+                bmp.Dispose();
+                font.Dispose();
                 ms.Position = 0;
                 long buffLength = ms.Length;
                 using (bufferStream = new BufferStream())
@@ -385,6 +387,10 @@ namespace PdfUtilCom
             {
                 AcroFields af = reader.AcroFields;
                 IList<String> names = af.GetSignatureNames();
+                if (names.Count == 0)
+                {
+                    return false;
+                }
                 for (int k = 0; k < names.Count; ++k)
                 {
                     if (!verifySingleSign(names[k]))//验签每个签章
@@ -412,10 +418,12 @@ namespace PdfUtilCom
                 //判断印章是否针对整个文档
                 if (!reader.AcroFields.SignatureCoversWholeDocument(signName))
                 {
-                    PdfReader reader1 = new PdfReader(af.ExtractRevision(signName));
-                    if (reader1.GetCertificationLevel() == 1)
+                    using (PdfReader reader1 = new PdfReader(af.ExtractRevision(signName)))
                     {
-                        return false;
+                        if (reader1.GetCertificationLevel() == 1)
+                        {
+                            return false;
+                        }
                     }
                 }
                 //验证印章

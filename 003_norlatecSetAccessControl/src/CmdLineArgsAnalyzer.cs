@@ -122,11 +122,11 @@ namespace norlatec.SetAccessControl {
             }
             IList<string> param = _args[paramName];
             // A name with two or more values is refused here; callers wanting all values use
-            // GetParams.
+            // GetParams. A name given without a value has none to return.
             if (param.Count > 1) {
                 throw new ArgumentException("该参数有多个参数内容项.");
             }
-            return param[0];
+            return param.Count == 0 ? null : param[0];
         }
 
         #endregion

@@ -164,9 +164,9 @@ namespace norlatec.SetAccessControl
                 // The configured key is used as the name of a machine environment variable that
                 // holds the folder list built above. PATH then refers to it as %key%.
                 Environment.SetEnvironmentVariable(softwareKey, CusHOMEPATH, EnvironmentVariableTarget.Machine);
-                // This length test checks baseDir, not PATH. When it is true, temp becomes the
-                // reference "%PATH_BAK%", which contains neither the folder nor %key%.
-                if (baseDir.Length > 1010 && baseDir.Length < 1024)
+                // When PATH is nearly full, temp becomes the reference "%PATH_BAK%", which contains
+                // neither the folder nor %key%.
+                if (temp.Length > 1010 && temp.Length < 1024)
                 {
                     // 如果实际调用过程的PATH名称长度>1010,小于1024。则取初始化时的环境变量
                     temp = "%PATH_BAK%";
@@ -194,11 +194,11 @@ namespace norlatec.SetAccessControl
                 string tempDir = windir + "\\Temp";
                 if (Directory.Exists(tempDir))
                 {
-                    // "F" maps to FullControl in AddDirectorySecurity. The rule inherits to the
-                    // folder's subfolders and files.
-                    AddDirectorySecurity(tempDir, windowsIdentity.Name, "F");
+                    // "RW" lets the account list the folder and create files in it. The rule is on the
+                    // folder only, so it gives no rights on other processes' files there.
+                    AddDirectorySecurity(tempDir, windowsIdentity.Name, "RW");
                     AddDirectorySecurity(tempDir, "SYSTEM", "F");
-                    AddDirectorySecurity(tempDir, "network service", "F");
+                    AddDirectorySecurity(tempDir, "network service", "RW");
                 }
                 //删除已有协议 
                 try
@@ -372,9 +372,16 @@ namespace norlatec.SetAccessControl
                         for (int i = 0; i < ps.Length; i++)
                         {
                             logger.WriteDebugLog(MethodBase.GetCurrentMethod(), "[" + currApplyId + "]:-restart 试图关闭进程:" + ps[i].Id);
-                            // Every process with this name is killed. A failed Kill is not caught
-                            // here.
-                            ps[i].Kill();
+                            // Every process with this name is killed. A process that has already
+                            // exited makes Kill throw; that is logged.
+                            try
+                            {
+                                ps[i].Kill();
+                            }
+                            catch (Exception ex)
+                            {
+                                logger.WriteErrLog(MethodBase.GetCurrentMethod(), "[" + currApplyId + "]:试图关闭进程" + serviceProcess + "报错.", ex);
+                            }
                         }
                     }
                     else
@@ -405,7 +412,14 @@ namespace norlatec.SetAccessControl
                         for (int i = 0; i < ps.Length; i++)
                         {
                             logger.WriteDebugLog(MethodBase.GetCurrentMethod(), "[" + currApplyId + "]:-restart 试图关闭进程:" + ps[i].Id);
-                            ps[i].Kill();
+                            try
+                            {
+                                ps[i].Kill();
+                            }
+                            catch (Exception ex)
+                            {
+                                logger.WriteErrLog(MethodBase.GetCurrentMethod(), "[" + currApplyId + "]:试图关闭进程" + mainProcess + "报错.", ex);
+                            }
                         }
                     }
                     else
@@ -894,10 +908,8 @@ namespace norlatec.SetAccessControl
             // Get a DirectorySecurity object that represents the 
             // current security settings.
             DirectorySecurity dSecurity = dInfo.GetAccessControl();
+            // The rule is on the folder itself only; it is not inherited by its subfolders and files.
             InheritanceFlags inherits = InheritanceFlags.None;
-            // ContainerInherit with ObjectInherit makes the rule apply to subfolders and files.
-            // PropagationFlags.None keeps it on the folder itself too.
-            inherits = InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit;
             FileSystemAccessRule r = new FileSystemAccessRule(Account,
                     Rights,
                     inherits,

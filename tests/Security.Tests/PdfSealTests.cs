@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Net;
 using iTextSharp.text.pdf;
 using Org.BouncyCastle.Asn1.GM;
 using Org.BouncyCastle.Cms;
@@ -76,6 +77,7 @@ namespace Security.Tests
             signed[at + 1] = (byte)'N';
 
             Assert.Equal(90012, pdfSeal.VerifySeal(Session, signed));
+            Assert.Equal(90011, pdfSeal.VerifySeal(Session, World.Pdf(1)));
         }
 
         [Fact]
@@ -132,7 +134,26 @@ namespace Security.Tests
             Assert.Equal(90023, pdfSeal.Sign(Session, World.Pdf(1), seal, world.Read("rsa", "maker.cer"), out signed, 200, 300, 1, world.Signer("rsa")));
             Assert.Equal(90022, Sign("rsa", "rsa", World.Pdf(2), 3, out signed));
             Assert.Equal(90008, Sign("rsa", "rsa", world.Certified(World.Pdf(1)), 1, out signed));
+            SignFunc refused = (byte[] inData, out string pem, out byte[] sign) => { pem = null; sign = null; return 1; };
+            Assert.Equal(90009, pdfSeal.Sign(Session, World.Pdf(1), seal, world.Read("rsa", "user.cer"), out signed, 200, 300, 1, refused));
             Assert.Equal("用户证书与印章证书不一致，请重新制章", pdfSeal.GetErrMsg(90023));
+        }
+
+        [Fact]
+        public void Sign_ServerUrlWithPort_Signs()
+        {
+            HttpListener server = SealServer.Program.Serve("http://+:18080/seal/", Path.Combine(world.Dir, "trust"));
+            try
+            {
+                pdfSeal.SetServerUrl("http://127.0.0.1:18080/seal/");
+                byte[] signed;
+                Assert.Equal(0, Sign("rsa", "rsa", World.Pdf(1), 1, out signed));
+            }
+            finally
+            {
+                server.Stop();
+                pdfSeal.SetServerUrl(World.Url);
+            }
         }
 
         [Fact]

@@ -63,6 +63,7 @@ namespace Security.Tests
             signed[at + 1] = (byte)'N';
 
             Assert.False(manager.verifySign(signed));
+            Assert.False(manager.verifySign(World.Pdf(1)));
         }
 
         [Fact]

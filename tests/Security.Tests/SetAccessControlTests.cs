@@ -70,6 +70,7 @@ namespace Security.Tests
             Assert.True(args.HasParam("-5"));
             Assert.Null(args.GetParams("-c"));
             Assert.Null(args.GetParam("-c"));
+            Assert.Null(args.GetParam("-b"));
             Assert.Throws<ArgumentException>(() => args.GetParam("-a"));
         }
 
