@@ -15,7 +15,7 @@ namespace Security.Tests
         /// The program's own build folder, beside its config files and the main-process stand-in (CtrlHost.exe).
         /// </summary>
         private static readonly string ProgramDir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory,
-            "../../../../../003_norlatecSetAccessControl/bin", new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/')).Parent.Name, "net48"));
+            "../../../../../norlatec.SetAccessControl/bin", new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/')).Parent.Name, "net48"));
 
         private static string lastError;
 
