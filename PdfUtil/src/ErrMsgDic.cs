@@ -53,36 +53,36 @@ namespace PdfUtil
         /// </summary>
         void InitMap()
         {
-            _errmsgdic.Add((int)ErrorInfo.UNKNOWN_ERR, "未知错误");
-            _errmsgdic.Add((int)ErrorInfo.CERT_INVALID, "证书无效");
-            _errmsgdic.Add((int)ErrorInfo.PARAM_INVALID, "参数错误");
-            _errmsgdic.Add((int)ErrorInfo.SEALSTRUCT_INVALID, "印章结构无效");
-            _errmsgdic.Add((int)ErrorInfo.SEALSIGNATURE_INVALID, "印章签名无效");
-            _errmsgdic.Add((int)ErrorInfo.SEAL_EXPIRE, "印章已过期");
-            _errmsgdic.Add((int)ErrorInfo.FILE_ERR, "文档错误");
-            _errmsgdic.Add((int)ErrorInfo.FILE_IS_PROTECTED, "文档受保护");
-            _errmsgdic.Add((int)ErrorInfo.SIGNDETACNED_FAILED, "签章失败");
-            _errmsgdic.Add((int)ErrorInfo.SESIGNATURE_INVALID, "签章无效");
-            _errmsgdic.Add((int)ErrorInfo.VERIFYSIGN_FAILED, "验签失败");
-            _errmsgdic.Add((int)ErrorInfo.DOCUMENT_HAS_JUGGLED, "文档已被修改");
-            _errmsgdic.Add((int)ErrorInfo.SIGN_EXPIRE, "签章已过期");
-            _errmsgdic.Add((int)ErrorInfo.EXTRACTSEAL_FAILED, "提取印章失败");
-            _errmsgdic.Add((int)ErrorInfo.CREATE_URL_ERROR, "创建URL失败");
-            _errmsgdic.Add((int)ErrorInfo.GET_RESPONSE_ERROR, "签章服务器无响应");
-            _errmsgdic.Add((int)ErrorInfo.GET_SERVER_DATE_ERROR, "获取服务器时间失败");
-            _errmsgdic.Add((int)ErrorInfo.SERVER_VERIFY_CERT_ERROR, "服务器验证根证书失败");
-            _errmsgdic.Add((int)ErrorInfo.SIGN_FAILED, "签名失败");
-            _errmsgdic.Add((int)ErrorInfo.EXTRACTAUTOGRAPH_FAILED, "提取手写签名失败");
+            _errmsgdic.Add(ErrorInfo.UNKNOWN_ERR, "未知错误");
+            _errmsgdic.Add(ErrorInfo.CERT_INVALID, "证书无效");
+            _errmsgdic.Add(ErrorInfo.PARAM_INVALID, "参数错误");
+            _errmsgdic.Add(ErrorInfo.SEALSTRUCT_INVALID, "印章结构无效");
+            _errmsgdic.Add(ErrorInfo.SEALSIGNATURE_INVALID, "印章签名无效");
+            _errmsgdic.Add(ErrorInfo.SEAL_EXPIRE, "印章已过期");
+            _errmsgdic.Add(ErrorInfo.FILE_ERR, "文档错误");
+            _errmsgdic.Add(ErrorInfo.FILE_IS_PROTECTED, "文档受保护");
+            _errmsgdic.Add(ErrorInfo.SIGNDETACNED_FAILED, "签章失败");
+            _errmsgdic.Add(ErrorInfo.SESIGNATURE_INVALID, "签章无效");
+            _errmsgdic.Add(ErrorInfo.VERIFYSIGN_FAILED, "验签失败");
+            _errmsgdic.Add(ErrorInfo.DOCUMENT_HAS_JUGGLED, "文档已被修改");
+            _errmsgdic.Add(ErrorInfo.SIGN_EXPIRE, "签章已过期");
+            _errmsgdic.Add(ErrorInfo.EXTRACTSEAL_FAILED, "提取印章失败");
+            _errmsgdic.Add(ErrorInfo.CREATE_URL_ERROR, "创建URL失败");
+            _errmsgdic.Add(ErrorInfo.GET_RESPONSE_ERROR, "签章服务器无响应");
+            _errmsgdic.Add(ErrorInfo.GET_SERVER_DATE_ERROR, "获取服务器时间失败");
+            _errmsgdic.Add(ErrorInfo.SERVER_VERIFY_CERT_ERROR, "服务器验证根证书失败");
+            _errmsgdic.Add(ErrorInfo.SIGN_FAILED, "签名失败");
+            _errmsgdic.Add(ErrorInfo.EXTRACTAUTOGRAPH_FAILED, "提取手写签名失败");
             // The message means the revision covered by this signature is unchanged but the
             // document was altered after it.
-            _errmsgdic.Add((int)ErrorInfo.SIGN_VALID_BUT_DOCUMENT_HAS_JUGGLED, "由本签名控制的文档修订版次尚未被更改，但在其后，文档已被更改");
-            _errmsgdic.Add((int)ErrorInfo.PAGEINDEX_INVALID, "页码无效");
-            _errmsgdic.Add((int)ErrorInfo.USERCERT_SEALCERT_INCONFORM, "用户证书与印章证书不一致，请重新制章");
-            _errmsgdic.Add((int)ErrorInfo.ERR_GET_SORPICPATH, "未选择待提取印章图片");
-            _errmsgdic.Add((int)ErrorInfo.ERR_GET_DESTPICPATH, "未选择要保存的印章图片地址");
-            _errmsgdic.Add((int)ErrorInfo.ERR_OUTPATHBUFFER_TOOSMALL, "印章输出路径的缓存区不足");
-            _errmsgdic.Add((int)ErrorInfo.ERR_EXTRACT_SEAL, "提取普通章失败");
-            _errmsgdic.Add((int)ErrorInfo.ERR_EXTRACT_HANDSEAL, "提取手写章失败");
+            _errmsgdic.Add(ErrorInfo.SIGN_VALID_BUT_DOCUMENT_HAS_JUGGLED, "由本签名控制的文档修订版次尚未被更改，但在其后，文档已被更改");
+            _errmsgdic.Add(ErrorInfo.PAGEINDEX_INVALID, "页码无效");
+            _errmsgdic.Add(ErrorInfo.USERCERT_SEALCERT_INCONFORM, "用户证书与印章证书不一致，请重新制章");
+            _errmsgdic.Add(ErrorInfo.ERR_GET_SORPICPATH, "未选择待提取印章图片");
+            _errmsgdic.Add(ErrorInfo.ERR_GET_DESTPICPATH, "未选择要保存的印章图片地址");
+            _errmsgdic.Add(ErrorInfo.ERR_OUTPATHBUFFER_TOOSMALL, "印章输出路径的缓存区不足");
+            _errmsgdic.Add(ErrorInfo.ERR_EXTRACT_SEAL, "提取普通章失败");
+            _errmsgdic.Add(ErrorInfo.ERR_EXTRACT_HANDSEAL, "提取手写章失败");
         } //InitMap
 
         #endregion
@@ -135,7 +135,7 @@ namespace PdfUtil
 
             // Unregistered codes fall back to the UNKNOWN_ERR message, so this never throws for an
             // unknown code.
-            return _errmsgdic[(int)ErrorInfo.UNKNOWN_ERR];
+            return _errmsgdic[ErrorInfo.UNKNOWN_ERR];
         } //GetErrMsg
 
         #endregion
