@@ -46,21 +46,21 @@ namespace PdfUtil
         {
             date = null;
             string result = null;
-            int bStatus = 0;
+            int status = 0;
 
             // The endpoint name is appended directly, so _url must end with a separator such as
             // "/".
-            bStatus = DoGet(_url + "getSignDate", _sessionId, out result);
+            status = DoGet(_url + "getSignDate", _sessionId, out result);
 
-           	if (bStatus != 0)
-					   return bStatus;
+           	if (status != 0)
+					   return status;
            	if (result == null || result == string.Empty)
             			return ErrorInfo.GET_SERVER_DATE_ERROR;
 
 			JObject info = (JObject)JsonConvert.DeserializeObject(result);
 				// Success needs result "True" and no errorCode key. A missing errorCode in the failure
 				// branch throws.
-				if (((object)(info["result"])).ToString() == "True" && info["errorCode"] == null)
+				if (info["result"].ToString() == "True" && info["errorCode"] == null)
             {
                 date = info["data"]["sysDate"].ToString();
             }
@@ -87,17 +87,17 @@ namespace PdfUtil
             isValid = false;
             string postContent = null;
             string result = null;
-            int bStatus = 0;
+            int status = 0;
             
             // The certificate is URL-encoded so characters such as '+', '/' and '=' in base64
             // survive form encoding.
             string certEncode = HttpUtility.UrlEncode(cert);
             postContent = "cert=" + certEncode;
 
-		    bStatus = DoPost(_url + "verifyCert", _sessionId, postContent, out result);
+		    status = DoPost(_url + "verifyCert", _sessionId, postContent, out result);
 
-           	if (bStatus != 0)
-					   return bStatus;
+           	if (status != 0)
+					   return status;
            	if (result == null || result == string.Empty)
             			return ErrorInfo.SERVER_VERIFY_CERT_ERROR;
 
@@ -105,7 +105,7 @@ namespace PdfUtil
 
 			// When result is not "True", isValid stays false and the server's error code is
 			// returned.
-			if (((object)(info["result"])).ToString() == "True")
+			if (info["result"].ToString() == "True")
             {
                 isValid = true;
             }
