@@ -325,9 +325,9 @@ namespace PdfUtilCom
             Graphics g = Graphics.FromHwnd(p.Handle);   //得到句柄 ,真正用到的是句柄信息 
             IntPtr hdc = g.GetHdc();                      //得到了设备的上下文环境 
             int nHorzSize = GetDeviceCaps(hdc, 4);    //设备的宽度 
-            int nVertSize = GetDeviceCaps(hdc, 8);    //设备的水平分辨率 
+            int nHorzRes = GetDeviceCaps(hdc, 8);    //设备的水平分辨率 
             g.ReleaseHdc(hdc);                            //释放 
-            return nVertSize / (double)nHorzSize * (double)length;   //得到axis轴大小 
+            return nHorzRes / (double)nHorzSize * length;   //得到axis轴大小 
         }
         #endregion
 
