@@ -279,23 +279,23 @@ namespace PdfUtilCom
                         MySignatureEvent mySignatureEvent = new MySignatureEvent();
                         mySignatureEvent.FullName = PdfPkcs7.GetSubjectFields(bouncy_cert).GetField("CN");
                         sap.SignatureEvent = mySignatureEvent;
-                        float one_mm = 25.4f;
-                        float pdfLength_mm = 72;
-                        float mm = pdfLength_mm / one_mm;
+                        float mmPerInch = 25.4f;
+                        float pdfDpi = 72;
+                        float ratio = pdfDpi / mmPerInch;
 
                         int width_mm = 30;
                         int height_mm = 30;
 
-                        float llx = reader.GetPageSizeWithRotation(1).Width - (width_mm * mm);
+                        float llx = reader.GetPageSizeWithRotation(1).Width - (width_mm * ratio);
                         float lly = 0;
-                        float urx = (width_mm * mm);
-                        float ury = (height_mm * mm);
+                        float width = (width_mm * ratio);
+                        float height = (height_mm * ratio);
 
                         sap.SetVisibleSignature(new iTextSharp.text.Rectangle(
                                                    llx,
                                                    lly,
-                                                   llx + urx,
-                                                   lly + ury), 1, null);
+                                                   llx + width,
+                                                   lly + height), 1, null);
                         int estimatedSize = (int)buffLength + 8192 * 1;
                         EstimatedSize = estimatedSize;
                         string Hash_Algorithm = GetHashAlgorithm(cert);
