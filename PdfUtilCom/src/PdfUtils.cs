@@ -420,7 +420,7 @@ namespace PdfUtilCom
                 {
                     using (PdfReader reader1 = new PdfReader(af.ExtractRevision(signName)))
                     {
-                        if (reader1.GetCertificationLevel() == 1)
+                        if (reader1.GetCertificationLevel() == PdfSignatureAppearance.CERTIFIED_NO_CHANGES_ALLOWED)
                         {
                             return false;
                         }
