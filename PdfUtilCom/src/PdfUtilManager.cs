@@ -13,7 +13,7 @@ namespace PdfUtilCom
         /// <summary>
         /// 保存预签后生成PDF的字典，预签时写入，签署时移除。
         /// </summary>
-        static Dictionary<ulong, PdfUtils> myDictionary = new Dictionary<ulong, PdfUtils>();
+        static Dictionary<ulong, PdfUtils> preSignedPdfs = new Dictionary<ulong, PdfUtils>();
         /// <summary>
         /// 预签时使用的锁。
         /// </summary>
@@ -99,7 +99,7 @@ namespace PdfUtilCom
             // 把对象放置到一个全局的Dictionary里面
             lock (locker)
             {
-                myDictionary[fileID] = pdfUtil;
+                preSignedPdfs[fileID] = pdfUtil;
             }
             GC.Collect();
             return tmp;
@@ -111,7 +111,7 @@ namespace PdfUtilCom
             PdfUtils pdfUtil;
             lock (locker)
             {
-                pdfUtil = myDictionary[fileID];
+                pdfUtil = preSignedPdfs[fileID];
             }
             byte[] tmp;
             try
@@ -122,7 +122,7 @@ namespace PdfUtilCom
             {
                 lock (locker)
                 {
-                    myDictionary.Remove(fileID);
+                    preSignedPdfs.Remove(fileID);
                 }
             }
             GC.Collect();
