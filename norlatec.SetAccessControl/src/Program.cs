@@ -567,7 +567,6 @@ namespace norlatec.SetAccessControl
                         X509Certificate2Collection collection1 = x509Store.Certificates;
                         foreach (X509Certificate2 x509 in collection1)
                         {
-                            string subject = x509.SubjectName.Name;
                             if (x509.Thumbprint == toAddCert.Thumbprint)
                             {
                                 //废弃的
@@ -599,7 +598,6 @@ namespace norlatec.SetAccessControl
                         X509Certificate2Collection collection2 = x509Store.Certificates;
                         foreach (X509Certificate2 x509 in collection2)
                         {
-                            string subject = x509.SubjectName.Name;
                             if (x509.Thumbprint == toAddCert.Thumbprint)
                             {
                                 //废弃的
@@ -642,7 +640,6 @@ namespace norlatec.SetAccessControl
                         X509Certificate2Collection collection1 = x509Store.Certificates;
                         foreach (X509Certificate2 x509 in collection1)
                         {
-                            string subject = x509.SubjectName.Name;
                             if (x509.Thumbprint == toAddCert.Thumbprint)
                             {
                                 //废弃的
@@ -671,7 +668,6 @@ namespace norlatec.SetAccessControl
                         X509Certificate2Collection collection2 = x509Store.Certificates;
                         foreach (X509Certificate2 x509 in collection2)
                         {
-                            string subject = x509.SubjectName.Name;
                             if (x509.Thumbprint == toAddCert.Thumbprint)
                             {
                                 //废弃的
@@ -720,7 +716,6 @@ namespace norlatec.SetAccessControl
                     X509Certificate2Collection collection1_1 = x509Store3.Certificates;
                     foreach (X509Certificate2 x509 in collection1_1)
                     {
-                        string subject = x509.SubjectName.Name;
                         if (x509.Thumbprint == toAddCert3.Thumbprint)
                         {
                             //说明以安装添加，无需再次安装
@@ -747,7 +742,6 @@ namespace norlatec.SetAccessControl
                     X509Certificate2Collection collection2_1 = x509Store3.Certificates;
                     foreach (X509Certificate2 x509 in collection2_1)
                     {
-                        string subject = x509.SubjectName.Name;
                         if (x509.Thumbprint == toAddCert3.Thumbprint)
                         {
                             //说明以安装添加，无需再次安装
@@ -799,7 +793,6 @@ namespace norlatec.SetAccessControl
                     X509Certificate2Collection collection1_1 = x509Store4.Certificates;
                     foreach (X509Certificate2 x509 in collection1_1)
                     {
-                        string subject = x509.SubjectName.Name;
                         if (x509.Thumbprint == toAddCert4.Thumbprint)
                         {
                             //说明以安装添加，无需再次安装
@@ -826,7 +819,6 @@ namespace norlatec.SetAccessControl
                     X509Certificate2Collection collection2_1 = x509Store4.Certificates;
                     foreach (X509Certificate2 x509 in collection2_1)
                     {
-                        string subject = x509.SubjectName.Name;
                         if (x509.Thumbprint == toAddCert4.Thumbprint)
                         {
                             //说明以安装添加，无需再次安装
