@@ -884,7 +884,7 @@ namespace norlatec.SetAccessControl
         {
             // The letters are tested with case-sensitive IndexOf, so "f" grants nothing. Several
             // letters combine, and "F" already includes the others.
-            FileSystemRights Rights = (FileSystemRights)0;
+            FileSystemRights Rights = 0;
             if (UserRights.IndexOf("R") >= 0)
                 Rights = Rights | FileSystemRights.Read;
             if (UserRights.IndexOf("C") >= 0)
