@@ -7,7 +7,6 @@ namespace PdfUtil
 	public class PdfSeal : IPdfSeal
 	{
 		#region IPdfSeal 成员
-		#region IPdfSeal
 		public int Sign(string sessionId, byte[] orignFile, byte[] seSeal, byte[] cert, out byte[] signFile, int left, int top, int pageIndex, SignFunc signFunc)
 		{
 			PdfUtils util = new PdfUtils();
@@ -50,7 +49,6 @@ namespace PdfUtil
 		{
 			return IExtractSeal.ExtractAutograph(out picData);
 		}
-		#endregion
 		#endregion
 	}
 }
