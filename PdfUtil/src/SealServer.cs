@@ -38,7 +38,7 @@ namespace PdfUtil
         } //SetServerUrl
 
         /// <summary>
-		/// 取(公共代码)服务器时间[用到]
+		/// 取(公共代码)服务器时间
 		/// </summary>
 		/// <param name="date">时间</param>
 		/// <returns></returns>
@@ -77,7 +77,7 @@ namespace PdfUtil
         } //GetServerDate
 
 		/// <summary>
-		/// 验签[用到]
+		/// 验签
 		/// </summary>
 		/// <param name="cert">编码后的证书</param>
 		/// <param name="isValid">是否验证成功</param>
@@ -123,7 +123,7 @@ namespace PdfUtil
             return 0;
         } //VerifyCert
 
-        #region 标准GET请求的实现[用到]
+        #region 标准GET请求的实现
         int DoGet(String url, String sessionId, out String data)
         {
             data = null;
@@ -179,7 +179,7 @@ namespace PdfUtil
         } //DoGet
         #endregion
 
-        #region 标准POST请求的实现[用到]
+        #region 标准POST请求的实现
         int DoPost(String url, String sessionId, String Content, out String data)
         {
             data = null;
